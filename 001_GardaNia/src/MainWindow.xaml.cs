@@ -1,0 +1,245 @@
+using GardaNia.Connectors;
+using MahApps.Metro.Controls;
+using MahApps.Metro.Controls.Dialogs;
+using GardaNia.Frontend;
+using System;
+using System.Windows;
+using GardaNia.Classes;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Controls;
+using System.Windows.Media;
+
+namespace GardaNia
+{
+    /// <summary>
+    /// Interaktionslogik für MainWindow.xaml
+    /// </summary>
+    public partial class MainWindow : MetroWindow
+    {
+        /// <summary>
+        /// One connector instance per window; every refresh of groups and articles goes through it.
+        /// </summary>
+        API_Connector api_Connector = new();
+        SFTP_Connector sftp_Connector = new();
+
+        List<Waregroup> waregroups = new();
+        List<Article> articles = new();
+        List<Article> filteredArticles = new();
+
+        /// <summary>
+        /// Loads groups and articles once at startup; on any load failure the message goes to the
+        /// status bar and the tree and grid stay empty.
+        /// </summary>
+        public MainWindow()
+        {
+            InitializeComponent();
+            try
+            {
+                waregroups = api_Connector.Get_Waregroups();
+                articles = api_Connector.Get_Articles();
+            }
+            catch(Exception e)
+            {
+                spStatusbar.Children.Add(new TextBlock
+                {
+                    Text = e.Message,
+                    Foreground = System.Windows.Media.Brushes.Red,
+                    VerticalAlignment = VerticalAlignment.Center
+                });
+                // Returning here leaves Cache unset, so AddArticle would hit null lists until a
+                // later load fills them.
+                return;
+            }
+            
+            // Only groups are checked for null; a null article list would fail at AddRange below.
+            if (waregroups == null)
+            {
+                spStatusbar.Children.Add(new TextBlock
+                {
+                    Text = "Keine Warengruppen in der Datenbank vorhanden.",
+                    Foreground = System.Windows.Media.Brushes.Red,
+                    VerticalAlignment = VerticalAlignment.Center
+                });
+                return;
+            }
+
+            dgWaregroups.ItemsSource = waregroups;
+
+            // filteredArticles is a separate list so filtering never removes entries from articles
+            // itself.
+            filteredArticles.AddRange(articles);
+            AddArticlesToTree(filteredArticles);
+
+            // Cache shares these same list instances with the window rather than copies.
+            Cache.Waregroups = waregroups;
+            Cache.Articles = articles;
+        }
+
+        private void BtnAddArticle_Click(object sender, RoutedEventArgs e)
+        {
+            new AddArticle().ShowDialog();
+        }
+
+        private void BtnDeleteArticle_Click(object sender, RoutedEventArgs e)
+        {
+            
+        }
+
+        /// <summary>
+        /// Resets both filter boxes and redraws the full, unfiltered article tree.
+        /// </summary>
+        private void BtnClearArticleFilter_Click(object sender, RoutedEventArgs e)
+        {
+            WaregroupName.Clear();
+            ArticleName.Clear();
+            filteredArticles.Clear();
+            filteredArticles.AddRange(articles);
+            AddArticlesToTree(filteredArticles);
+            return;
+        }
+
+        /// <summary>
+        /// Runs on key input in either filter box and applies both filters together,
+        /// case-insensitive substring match.
+        /// </summary>
+        private void FilterArticles(object sender, System.Windows.Input.KeyEventArgs e)
+        {
+            // With both boxes empty, only Delete or Backspace matter: they mean the last filter
+            // text was just erased, so the full list is restored.
+            if (WaregroupName.Text == "" && ArticleName.Text == "" && e.Key != System.Windows.Input.Key.Delete && e.Key != System.Windows.Input.Key.Back)
+                return;
+            else if (WaregroupName.Text == "" && ArticleName.Text == "" && (e.Key == System.Windows.Input.Key.Delete || e.Key == System.Windows.Input.Key.Back))
+            {
+                BtnClearArticleFilter_Click(this, new RoutedEventArgs());
+                return;
+            }
+
+            // Name filter first, then the group filter narrows that result; an empty box matches
+            // every article because Contains("") is true.
+            filteredArticles = articles.FindAll(article => article.Get_Name().ToLower().Contains(ArticleName.Text.ToLower()));
+
+            var result = filteredArticles.FindAll(article => article.WaregroupName.ToLower().Contains(WaregroupName.Text.ToLower()));
+            filteredArticles = result;
+
+
+            AddArticlesToTree(filteredArticles);
+        }
+
+        /// <summary>
+        /// Adds a group after rejecting blank names and case-insensitive duplicates of rows already
+        /// in the grid.
+        /// </summary>
+        private async void BtnAddWaregroup_Click(object sender, RoutedEventArgs e)
+        {
+            if (string.IsNullOrWhiteSpace(tbxNewWaregroup.Text))
+            {
+                await this.ShowMessageAsync("Fehler", "Bitte geben Sie einen gültigen Namen für die neue Warengruppe ein.");
+                return;
+            }
+            for (int i = 0; i < dgWaregroups.Items.Count; i++)
+            {
+                Waregroup existingWaregroup = (Waregroup)dgWaregroups.Items.GetItemAt(i);
+                // The comparison uses the untrimmed text, unlike the rename check, so surrounding
+                // spaces make a name count as new.
+                if (existingWaregroup.GetName().ToLower().Equals(tbxNewWaregroup.Text.ToLower()))
+                {
+                    await this.ShowMessageAsync("Fehler", "Die neue Warengruppe existiert bereits.");
+                    return;
+                }
+            }
+
+            api_Connector.Insert_Waregroup(tbxNewWaregroup.Text);
+            tbxNewWaregroup.Clear();
+
+            // The grid is rebound to a fresh list; the window field and Cache keep the old one.
+            List<Waregroup> waregroups = api_Connector.Get_Waregroups();
+            dgWaregroups.ItemsSource = waregroups;
+        }
+
+        /// <summary>
+        /// Groups still holding articles cannot be deleted, so no article is left pointing at a
+        /// removed group.
+        /// </summary>
+        private async void BtnDeleteWaregroup_Click(object sender, RoutedEventArgs e)
+        {
+            if (dgWaregroups.SelectedItem == null)
+                return;
+
+            Waregroup selectedWaregroup = (Waregroup) dgWaregroups.SelectedItem;
+            if(selectedWaregroup.articleCount > 0) { await this.ShowMessageAsync("Achtung", "Diese Warengruppe enthält Artikel, sie können nicht gelöscht werden."); return;}
+
+            api_Connector.Delete_Waregroup(selectedWaregroup.Get_ID());
+
+            // Hides the edit/delete buttons because the selection they acted on is gone.
+            spWaregroupButtons.Visibility = Visibility.Hidden;
+
+            List<Waregroup> waregroups = api_Connector.Get_Waregroups();
+            dgWaregroups.ItemsSource = waregroups;
+        }
+
+        /// <summary>
+        /// Renames the selected group to the trimmed text, rejecting names already used by any
+        /// group, compared case-insensitively.
+        /// </summary>
+        private async void BtnEditWaregroup_Click(object sender, RoutedEventArgs e)
+        {
+            if(string.IsNullOrWhiteSpace(tbxEditWaregroup.Text)) { await this.ShowMessageAsync("Fehler", "Bitte geben Sie einen gültigen Namen für diese Warengruppe ein."); return;}
+            foreach (object waregroup in dgWaregroups.Items)
+            {
+                Waregroup existingWaregroup = (Waregroup) waregroup;
+                if (existingWaregroup.GetName().ToLower().Equals(tbxEditWaregroup.Text.Trim().ToLower())) { await this.ShowMessageAsync("Ungültiger Name", "Die neue Warengruppe existiert bereits mit diesem Name."); return;}
+            }
+
+            // Assumes a selected row; with none selected the cast yields null and Get_ID throws.
+            Waregroup selectedWaregroup = (Waregroup)dgWaregroups.SelectedItem;
+            api_Connector.Edit_Waregroup(selectedWaregroup.Get_ID(), tbxEditWaregroup.Text.Trim());
+
+            List<Waregroup> waregroups = api_Connector.Get_Waregroups();
+            dgWaregroups.ItemsSource = waregroups;
+
+            tbxEditWaregroup.Clear();
+        }
+
+        // Functions
+        private void AddArticlesToTree(List<Article> articleItems)
+        {
+            // Rebuilds the whole tree on every call, sorted by name with ordinal-insensitive
+            // default ordering.
+            tvArticles.Items.Clear();
+            TreeViewItem articleItem;
+            StackPanel articleStackPanel;
+            IOrderedEnumerable<Article> sortedArticles = articleItems.OrderBy(article => article.Get_Name());
+
+            foreach (Article article in sortedArticles)
+            {
+                articleItem = new() { Header = article.Get_Name(), Foreground = Brushes.Snow, VerticalContentAlignment = VerticalAlignment.Center };
+                // Stock of zero shows the article greyed out with only a "not on offer" child and
+                // no details.
+                if (article.Get_Stock() == 0)
+                {
+                    articleItem.IsEnabled = false;
+
+                    TreeViewItem disabledItem = new() { Header = "Zurzeit nicht im Angebot", IsEnabled = false, Foreground = Brushes.Snow, VerticalContentAlignment = VerticalAlignment.Center };
+                    articleItem.Items.Add(disabledItem);
+                    tvArticles.Items.Add(articleItem);
+                    continue;
+                }
+
+                articleStackPanel = new();
+
+                TextBlock textBlockSize = new TextBlock { Text = "Größe: " + article.Get_Size() + "mm", Foreground = Brushes.Snow };
+                articleStackPanel.Children.Add(textBlockSize);
+
+                TextBlock textBlockWeight = new TextBlock { Text = "Gewicht: " + article.Get_Weight() + "g", Foreground = Brushes.Snow };
+                articleStackPanel.Children.Add(textBlockWeight);
+
+                TextBlock textBlockPrice = new TextBlock { Text = "Preis: " + article.Price + "€", Foreground = Brushes.Snow };
+                articleStackPanel.Children.Add(textBlockPrice);
+                articleItem.Items.Add(articleStackPanel);
+
+                tvArticles.Items.Add(articleItem);
+            }
+        }
+    }
+}

@@ -1,0 +1,92 @@
+using MahApps.Metro.Controls;
+using System.Windows;
+using GardaNia.Frontend;
+using GardaNia.Connectors;
+using GardaNia.Classes;
+using System.Runtime.CompilerServices;
+
+namespace GardaNia
+{
+    public enum DialogOpeningMode { add, edit, delete }
+
+    public partial class MainWindow : MetroWindow
+    {
+        public MainWindow()
+        {
+            InitializeComponent();
+        }
+
+        private async void Button_Click(object sender, RoutedEventArgs e)
+        {
+            API_Connector api_Connector = new API_Connector();
+            SFTP_Connector sftp_Connector = new SFTP_Connector();
+
+            sftp_Connector.DownloadFile("1_1.png", "image_Back.png");
+            sftp_Connector.DownloadFile("1_2.png", "image_Front.png");
+        }
+
+        private void Btn_DialogAddWaregroup(object sender, RoutedEventArgs e)
+        {
+            DialogOpeningMode = DialogOpeningMode.add;
+            Frontend.DialogConfirmation dialogConfirmation = new Frontend.DialogConfirmation();
+            dialogConfirmation.ShowDialog();
+        }
+
+        private void Btn_DialogEditWaregroup(object sender, RoutedEventArgs e)
+        {
+            DialogOpeningMode = DialogOpeningMode.edit;
+            Frontend.DialogConfirmation dialogConfirmation = new Frontend.DialogConfirmation();
+            dialogConfirmation.ShowDialog();
+        }
+
+        private void Btn_DialogDeleteWaregroup(object sender, RoutedEventArgs e)
+        {
+            DialogOpeningMode = DialogOpeningMode.delete;
+            Frontend.DialogConfirmation dialogConfirmation = new Frontend.DialogConfirmation();
+            dialogConfirmation.ShowDialog();
+        }
+
+        private async void WindowLoaded(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                API_Connector api_Connector = new API_Connector();
+                Cache.Waregroups = await api_Connector.GetWaregroups();
+                Cache.Articles = await api_Connector.Get_Articles();
+                Cache.Update_ArticleImages();
+                RefreshGUI_Waregroup();
+
+                if (lsb_waregroups.Items.Count > 0)
+                    lsb_waregroups.SelectedIndex = 0;
+            }
+            catch (Exception ex)
+            {
+                Log.Write(Log.MessageType.Error, ex.ToString());
+            }
+        }
+
+        private async void RefreshGUI_Waregroup()
+        {
+            try
+            {
+                API_Connector api_Connector = new API_Connector();
+                Cache.Waregroups = await api_Connector.GetWaregroups();
+                Cache.Articles = await api_Connector.Get_Articles();
+
+                lsb_waregroups.Items.Clear();
+                for (int i = 0; i < Cache.Waregroups.Count; i++)
+                {
+                    Cache.Waregroups[i].articleCount = 0;
+                    for (int u = 0; u < Cache.Articles.Count; u++)
+                        if (Cache.Waregroups[i].Get_ID() == Cache.Articles[u].Get_WaregroupID())
+                            Cache.Waregroups[i].articleCount++;
+                    lsb_waregroups.Items.Add($"{Cache.Waregroups[i].GetName()} ({Cache.Waregroups[i].articleCount})");
+                }
+            }
+            catch (Exception ex)
+            {
+                Log.Write(Log.MessageType.Error, ex.ToString());
+            }
+        }
+    }
+}
