@@ -36,8 +36,9 @@ namespace GardaNia
             InitializeComponent();
             try
             {
-                waregroups = api_Connector.Get_Waregroups();
-                articles = api_Connector.Get_Articles();
+                // Run off the UI thread: blocking it on a task that resumes on it would deadlock.
+                waregroups = Task.Run(() => api_Connector.GetWaregroups()).GetAwaiter().GetResult();
+                articles = Task.Run(() => api_Connector.Get_Articles()).GetAwaiter().GetResult();
             }
             catch(Exception e)
             {
@@ -153,7 +154,7 @@ namespace GardaNia
             tbxNewWaregroup.Clear();
 
             // The grid is rebound to a fresh list; the window field and Cache keep the old one.
-            List<Waregroup> waregroups = api_Connector.Get_Waregroups();
+            List<Waregroup> waregroups = await api_Connector.GetWaregroups();
             dgWaregroups.ItemsSource = waregroups;
         }
 
@@ -174,7 +175,7 @@ namespace GardaNia
             // Hides the edit/delete buttons because the selection they acted on is gone.
             spWaregroupButtons.Visibility = Visibility.Hidden;
 
-            List<Waregroup> waregroups = api_Connector.Get_Waregroups();
+            List<Waregroup> waregroups = await api_Connector.GetWaregroups();
             dgWaregroups.ItemsSource = waregroups;
         }
 
@@ -195,7 +196,7 @@ namespace GardaNia
             Waregroup selectedWaregroup = (Waregroup)dgWaregroups.SelectedItem;
             api_Connector.Edit_Waregroup(selectedWaregroup.Get_ID(), tbxEditWaregroup.Text.Trim());
 
-            List<Waregroup> waregroups = api_Connector.Get_Waregroups();
+            List<Waregroup> waregroups = await api_Connector.GetWaregroups();
             dgWaregroups.ItemsSource = waregroups;
 
             tbxEditWaregroup.Clear();

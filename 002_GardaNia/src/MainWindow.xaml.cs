@@ -7,13 +7,16 @@ using System.Runtime.CompilerServices;
 
 namespace GardaNia
 {
-    public enum DialogOpeningMode { add, edit, delete }
-
     public partial class MainWindow : MetroWindow
     {
-        public MainWindow()
+        /// <summary>
+        /// The mode the group buttons set before they open DialogConfirmation.
+        /// </summary>
+        public static DialogOpeningMode DialogOpeningMode { get; set; }
+
+        public static void Dialog_Notification(string title, string message)
         {
-            InitializeComponent();
+            MessageBox.Show(message, title);
         }
 
         private async void Button_Click(object sender, RoutedEventArgs e)

@@ -24,11 +24,6 @@ namespace GardaNia.Frontend
         string? imagePath = null;
         List<string> filenames = new();
 
-        public AddArticle()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Validates picture, name, group and numbers in order, creates the article, uploads the
         /// picture under a name built from the new ID, then reloads Cache.
@@ -83,8 +78,8 @@ namespace GardaNia.Frontend
             Cache.Waregroups.Clear();
             Cache.Articles.Clear();
 
-            Cache.Waregroups = api_Connector.Get_Waregroups();
-            Cache.Articles = api_Connector.Get_Articles();
+            Cache.Waregroups = await api_Connector.GetWaregroups();
+            Cache.Articles = await api_Connector.Get_Articles();
 
             this.Close();
         }

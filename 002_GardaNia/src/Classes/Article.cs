@@ -2,6 +2,9 @@ using System;
 
 namespace GardaNia.Classes
 {
+    /// <summary>
+    /// Catalogue article; Price is read as a property, the other values through Get_ methods.
+    /// </summary>
     public class Article
     {
         public string Name => _name;

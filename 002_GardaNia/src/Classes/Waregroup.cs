@@ -2,6 +2,9 @@ using System;
 
 namespace GardaNia.Classes
 {
+    /// <summary>
+    /// Product group; articleCount decides whether the group may be deleted.
+    /// </summary>
     internal class Waregroup
     {
         public string Name => _name;

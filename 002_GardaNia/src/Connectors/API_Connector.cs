@@ -7,7 +7,10 @@ using Newtonsoft.Json;
 
 namespace GardaNia.Connectors
 {
-    internal class API_Connector
+    /// <summary>
+    /// Backend access for groups and articles; every list it returns may be null.
+    /// </summary>
+    internal class PHP_API_Connector
     {
         public async Task<List<Waregroup>> GetWaregroups()
         {

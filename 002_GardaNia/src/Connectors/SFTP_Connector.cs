@@ -6,6 +6,9 @@ using System.Xml;
 
 namespace GardaNia.Connectors
 {
+    /// <summary>
+    /// Moves article pictures to and from the web server over SFTP.
+    /// </summary>
     internal class SFTP_Connector
     {
         public List<SftpFile> Get_ArticleImages()

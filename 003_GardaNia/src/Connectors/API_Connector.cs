@@ -118,6 +118,41 @@ namespace GardaNia.Connectors
 			return resultObject.newArticleID;
 		}
 
+		/// <summary>
+		/// True when the service accepts the change; false when it refuses it.
+		/// </summary>
+		public bool Update_Article(int articleID, string name, int waregroupID, double size, double weight, double price)
+		{
+			var values = new Dictionary<string, object>
+			{
+				{ "name", name },
+				{ "waregroupID", waregroupID },
+				{ "size", size },
+				{ "weight", weight },
+				{ "price", price }
+			};
+
+			var httpWebRequest = (HttpWebRequest)WebRequest.Create(_url + "/articles/" + articleID);
+			httpWebRequest.ContentType = "application/json";
+			httpWebRequest.Method = "PATCH";
+
+			try
+			{
+				using (var streamWriter = new StreamWriter(httpWebRequest.GetRequestStream()))
+				{
+					var json = JsonConvert.SerializeObject(values);
+					streamWriter.Write(json);
+				}
+
+				using var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse();
+				return true;
+			}
+			catch (WebException)
+			{
+				return false;
+			}
+		}
+
 		public void Delete_Article(int articleID)
 		{
 			var values = new Dictionary<string, object>

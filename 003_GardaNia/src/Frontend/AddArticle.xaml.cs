@@ -8,7 +8,6 @@ using System.Windows.Media.Imaging;
 using Renci.SshNet.Sftp;
 using GardaNia.Classes;
 using GardaNia.Connectors;
-using NetVips;
 
 namespace GardaNia.Frontend
 {
