@@ -6,6 +6,7 @@ using System.IO;
 using System.Threading.Tasks;
 using GardaNia.Classes;
 using System.Net;
+using System.Xml;
 
 namespace GardaNia.Connectors
 {
@@ -18,11 +19,18 @@ namespace GardaNia.Connectors
 		/// <summary>
 		/// Write paths are appended to this with a leading slash, so it must not end in one.
 		/// </summary>
-		private readonly string _url = "https://api.shopbackend.example";
+		private readonly string _url;
 		private RestClient _client = null;
 
+		/// <summary>
+		/// Takes the service's address from the api host nodes of config.xml beside the program.
+		/// </summary>
 		public API_Connector()
 		{
+			XmlDocument xmlDocument = new XmlDocument();
+			xmlDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config.xml"));
+			XmlElement root = xmlDocument.DocumentElement;
+			_url = $"http://{root.SelectSingleNode("api/host/curl_ip").InnerText}:{root.SelectSingleNode("api/host/curl_port").InnerText}";
 			_client = new RestClient(_url);
 		}
 
