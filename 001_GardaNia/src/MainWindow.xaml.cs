@@ -3,6 +3,7 @@ using MahApps.Metro.Controls;
 using MahApps.Metro.Controls.Dialogs;
 using GardaNia.Frontend;
 using System;
+using System.IO;
 using System.Windows;
 using GardaNia.Classes;
 using System.Collections.Generic;
@@ -79,12 +80,46 @@ namespace GardaNia
 
         private void BtnAddArticle_Click(object sender, RoutedEventArgs e)
         {
-            new AddArticle().ShowDialog();
+            new AddArticle(DialogOpeningMode.add, null).ShowDialog();
+            _ = RefreshGUI_Waregroup();
         }
 
         private void BtnDeleteArticle_Click(object sender, RoutedEventArgs e)
         {
-            
+            OpenArticleDialog(DialogOpeningMode.delete);
+        }
+
+        private void BtnEditArticle_Click(object sender, RoutedEventArgs e)
+        {
+            OpenArticleDialog(DialogOpeningMode.edit);
+        }
+
+        /// <summary>
+        /// Opens AddArticle for the article selected in the tree, with its photos downloaded from
+        /// the server into Cache.CacheDirectory; with no article selected nothing happens.
+        /// </summary>
+        private async void OpenArticleDialog(DialogOpeningMode mode)
+        {
+            object selected = tvArticles.SelectedItem is StackPanel details ? details.Parent : tvArticles.SelectedItem;
+            if ((selected as TreeViewItem)?.Tag is not Article article)
+                return;
+
+            article.Set_LocalImagePathFront("");
+            article.Set_LocalImagePathBack("");
+            Directory.CreateDirectory(Cache.CacheDirectory);
+            Cache.Update_ArticleImages();
+            foreach (string image in Cache.ArticleImages.FindAll(image => image.StartsWith(article.Get_ID() + "_")))
+            {
+                string localPath = Path.Combine(Cache.CacheDirectory, image);
+                sftp_Connector.DownloadFile("images/articles/" + image, localPath);
+                if (image.StartsWith(article.Get_ID() + "_1."))
+                    article.Set_LocalImagePathFront(localPath);
+                else if (image.StartsWith(article.Get_ID() + "_2."))
+                    article.Set_LocalImagePathBack(localPath);
+            }
+
+            new AddArticle(mode, article).ShowDialog();
+            await RefreshGUI_Waregroup();
         }
 
         /// <summary>
@@ -153,9 +188,7 @@ namespace GardaNia
             api_Connector.Insert_Waregroup(tbxNewWaregroup.Text);
             tbxNewWaregroup.Clear();
 
-            // The grid is rebound to a fresh list; the window field and Cache keep the old one.
-            List<Waregroup> waregroups = await api_Connector.GetWaregroups();
-            dgWaregroups.ItemsSource = waregroups;
+            await RefreshGUI_Waregroup();
         }
 
         /// <summary>
@@ -175,8 +208,7 @@ namespace GardaNia
             // Hides the edit/delete buttons because the selection they acted on is gone.
             spWaregroupButtons.Visibility = Visibility.Hidden;
 
-            List<Waregroup> waregroups = await api_Connector.GetWaregroups();
-            dgWaregroups.ItemsSource = waregroups;
+            await RefreshGUI_Waregroup();
         }
 
         /// <summary>
@@ -196,10 +228,15 @@ namespace GardaNia
             Waregroup selectedWaregroup = (Waregroup)dgWaregroups.SelectedItem;
             api_Connector.Edit_Waregroup(selectedWaregroup.Get_ID(), tbxEditWaregroup.Text.Trim());
 
-            List<Waregroup> waregroups = await api_Connector.GetWaregroups();
-            dgWaregroups.ItemsSource = waregroups;
+            await RefreshGUI_Waregroup();
 
             tbxEditWaregroup.Clear();
+        }
+
+        private void DgWaregroups_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (dgWaregroups.SelectedItem != null)
+                spWaregroupButtons.Visibility = Visibility.Visible;
         }
 
         // Functions
@@ -214,7 +251,7 @@ namespace GardaNia
 
             foreach (Article article in sortedArticles)
             {
-                articleItem = new() { Header = article.Get_Name(), Foreground = Brushes.Snow, VerticalContentAlignment = VerticalAlignment.Center };
+                articleItem = new() { Header = article.Get_Name(), Tag = article, Foreground = Brushes.Snow, VerticalContentAlignment = VerticalAlignment.Center };
                 // Stock of zero shows the article greyed out with only a "not on offer" child and
                 // no details.
                 if (article.Get_Stock() == 0)

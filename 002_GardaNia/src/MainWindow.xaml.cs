@@ -33,6 +33,7 @@ namespace GardaNia
             DialogOpeningMode = DialogOpeningMode.add;
             Frontend.DialogConfirmation dialogConfirmation = new Frontend.DialogConfirmation();
             dialogConfirmation.ShowDialog();
+            _ = RefreshGUI_Waregroup();
         }
 
         private void Btn_DialogEditWaregroup(object sender, RoutedEventArgs e)
@@ -40,6 +41,7 @@ namespace GardaNia
             DialogOpeningMode = DialogOpeningMode.edit;
             Frontend.DialogConfirmation dialogConfirmation = new Frontend.DialogConfirmation();
             dialogConfirmation.ShowDialog();
+            _ = RefreshGUI_Waregroup();
         }
 
         private void Btn_DialogDeleteWaregroup(object sender, RoutedEventArgs e)
@@ -47,6 +49,7 @@ namespace GardaNia
             DialogOpeningMode = DialogOpeningMode.delete;
             Frontend.DialogConfirmation dialogConfirmation = new Frontend.DialogConfirmation();
             dialogConfirmation.ShowDialog();
+            _ = RefreshGUI_Waregroup();
         }
 
         private async void WindowLoaded(object sender, RoutedEventArgs e)
@@ -57,7 +60,7 @@ namespace GardaNia
                 Cache.Waregroups = await api_Connector.GetWaregroups();
                 Cache.Articles = await api_Connector.Get_Articles();
                 Cache.Update_ArticleImages();
-                RefreshGUI_Waregroup();
+                await RefreshGUI_Waregroup();
 
                 if (lsb_waregroups.Items.Count > 0)
                     lsb_waregroups.SelectedIndex = 0;
@@ -68,7 +71,7 @@ namespace GardaNia
             }
         }
 
-        private async void RefreshGUI_Waregroup()
+        private async Task RefreshGUI_Waregroup()
         {
             try
             {
@@ -82,9 +85,18 @@ namespace GardaNia
                     Cache.Waregroups[i].articleCount = 0;
                     for (int u = 0; u < Cache.Articles.Count; u++)
                         if (Cache.Waregroups[i].Get_ID() == Cache.Articles[u].Get_WaregroupID())
+                        {
                             Cache.Waregroups[i].articleCount++;
+                            Cache.Articles[u].Set_WaregroupName(Cache.Waregroups[i].GetName());
+                        }
                     lsb_waregroups.Items.Add($"{Cache.Waregroups[i].GetName()} ({Cache.Waregroups[i].articleCount})");
                 }
+
+                // The grid, the article tree and the filter show the same current lists.
+                waregroups = Cache.Waregroups;
+                articles = Cache.Articles;
+                dgWaregroups.ItemsSource = waregroups;
+                BtnClearArticleFilter_Click(this, new RoutedEventArgs());
             }
             catch (Exception ex)
             {

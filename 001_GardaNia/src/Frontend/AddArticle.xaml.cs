@@ -5,6 +5,7 @@ using GardaNia.Connectors;
 using System.Windows;
 using GardaNia.Classes;
 using System.Collections.Generic;
+using System.Windows.Controls;
 
 namespace GardaNia.Frontend
 {
@@ -82,6 +83,11 @@ namespace GardaNia.Frontend
             Cache.Articles = await api_Connector.Get_Articles();
 
             this.Close();
+        }
+
+        private void CbWaregroup_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            selectedWaregroup = Cache.Waregroups[cbWaregroup.SelectedIndex];
         }
 
         private void BtnOpenMedia_Click(object sender, RoutedEventArgs e)

@@ -25,6 +25,9 @@ namespace GardaNia.Classes
         public void Set_Stock(int stock) { _stock = stock; }
         public void Set_Created(DateTime created) { _created = created; }
         public void Set_Changed(DateTime changed) { _changed = changed; }
+        public void Set_WaregroupName(string name) { _waregroupName = name; }
+        public void Set_LocalImagePathFront(string path) { _localImagePathFront = path; }
+        public void Set_LocalImagePathBack(string path) { _localImagePathBack = path; }
 
 
         public int Get_ID() { return _articleID; }

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Windows;
 
 namespace GardaNia.Classes
@@ -8,10 +9,10 @@ namespace GardaNia.Classes
     /// </summary>
     internal class Cache
     {
-        public readonly static string CacheDirectory;
+        public readonly static string CacheDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Cache");
         public static List<Waregroup> Waregroups { get; set; }
         public static List<Article> Articles { get; set; }
-        public static List<string> ArticleImages { get; set; }
+        public static List<string> ArticleImages { get; set; } = new();
         public static string ArticleImages_BaseURL => _articleImages_BaseURL;
 
         public static void Update_ArticleImages()

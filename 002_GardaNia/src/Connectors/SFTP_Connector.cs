@@ -54,7 +54,7 @@ namespace GardaNia.Connectors
                 using (var sftpClient = new SftpClient(connectionInfo))
                 {
                     sftpClient.Connect();
-                    return sftpClient.ListDirectory(root_dir).ToList();
+                    return sftpClient.ListDirectory($"{root_dir}/images/articles").ToList();
                 }
             }
             catch (Exception ex)

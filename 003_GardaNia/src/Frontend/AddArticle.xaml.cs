@@ -61,6 +61,8 @@ namespace GardaNia.Frontend
             foreach (Waregroup waregroup in Cache.Waregroups)
             {
                 cbx_waregroup.Items.Add(waregroup.GetName());
+                cbWaregroup.Items.Add(waregroup.GetName());
+                cmb_waregroups.Items.Add(waregroup.GetName());
             }
         }
 
