@@ -224,7 +224,7 @@ namespace GardaNia
                 if (existingWaregroup.GetName().ToLower().Equals(tbxEditWaregroup.Text.Trim().ToLower())) { await this.ShowMessageAsync("Ungültiger Name", "Die neue Warengruppe existiert bereits mit diesem Name."); return;}
             }
 
-            // Assumes a selected row; with none selected the cast yields null and Get_ID throws.
+            // Assumes a selected row; the buttons are shown only while one is.
             Waregroup selectedWaregroup = (Waregroup)dgWaregroups.SelectedItem;
             api_Connector.Edit_Waregroup(selectedWaregroup.Get_ID(), tbxEditWaregroup.Text.Trim());
 
@@ -235,8 +235,7 @@ namespace GardaNia
 
         private void DgWaregroups_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (dgWaregroups.SelectedItem != null)
-                spWaregroupButtons.Visibility = Visibility.Visible;
+            spWaregroupButtons.Visibility = dgWaregroups.SelectedItem != null ? Visibility.Visible : Visibility.Hidden;
         }
 
         // Functions
