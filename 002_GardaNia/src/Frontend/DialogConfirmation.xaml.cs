@@ -67,7 +67,6 @@ namespace GardaNia.Frontend
                     api_Connector.Edit_Waregroup(_waregroup.Get_ID(), txb_name.Text.Trim());
                 else
                     api_Connector.Delete_Waregroup(_waregroup.Get_ID());
-                Log.Write(Log.MessageType.Info, $"Waregroup {MainWindow.DialogOpeningMode}: {txb_name.Text.Trim()} {_waregroup?.Get_ID()}");
             }
             catch (Exception ex)
             {
