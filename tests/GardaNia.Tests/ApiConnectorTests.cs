@@ -1,5 +1,6 @@
 using GardaNia.Classes;
 using GardaNia.Connectors;
+using Newtonsoft.Json;
 
 namespace GardaNia.Tests
 {
@@ -24,6 +25,16 @@ namespace GardaNia.Tests
 
             _api.Delete_Waregroup(id);
             Assert.DoesNotContain(await _api.GetWaregroups(), waregroup => waregroup.Get_ID() == id);
+        }
+
+        [Fact]
+        public void Shop_rows_deserialize_into_Article_and_Waregroup_with_their_values()
+        {
+            Article article = JsonConvert.DeserializeObject<List<Article>>("[{\"idarticles\":7,\"name\":\"Vase\",\"waregroup\":3,\"size\":12.5,\"weight\":340,\"price\":19.99,\"stock\":2}]")!.Single();
+            Assert.Equal((7, "Vase", 3, 12.5, 340.0, 19.99, 2), (article.Get_ID(), article.Get_Name(), article.Get_WaregroupID(), article.Get_Size(), article.Get_Weight(), article.Price, article.Get_Stock()));
+
+            Waregroup waregroup = JsonConvert.DeserializeObject<List<Waregroup>>("[{\"idwaregroups\":3,\"name\":\"Vasen\"}]")!.Single();
+            Assert.Equal((3, "Vasen"), (waregroup.Get_ID(), waregroup.GetName()));
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using Newtonsoft.Json;
 
 namespace GardaNia.Classes
 {
@@ -40,15 +41,24 @@ namespace GardaNia.Classes
         public DateTime Get_Changed() { return _changed; }
 
 
+        [JsonProperty("idarticles")]
         private int _articleID;
+        [JsonProperty("name")]
         private string _name;
         private string _waregroupName;
+        [JsonProperty("waregroup")]
         private int _waregroupID;
+        [JsonProperty("size")]
         private double _size;
+        [JsonProperty("weight")]
         private double _weight;
+        [JsonProperty("price")]
         private double _price;
+        [JsonProperty("stock")]
         private int _stock;
+        [JsonProperty("created")]
         private DateTime _created;
+        [JsonProperty("changed")]
         private DateTime _changed;
 
         private string _localImagePathFront;

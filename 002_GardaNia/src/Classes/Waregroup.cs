@@ -1,4 +1,5 @@
 using System;
+using Newtonsoft.Json;
 
 namespace GardaNia.Classes
 {
@@ -19,9 +20,13 @@ namespace GardaNia.Classes
         public DateTime GetCreated() { return _created; }
         public DateTime GetChanged() { return _changed; }
 
+        [JsonProperty("idwaregroups")]
         private int _waregroupID;
+        [JsonProperty("name")]
         private string _name;
+        [JsonProperty("created")]
         private DateTime _created;
+        [JsonProperty("changed")]
         private DateTime _changed;
     }
 }

@@ -53,7 +53,7 @@ namespace GardaNia.Connectors
                 Log.Write(Log.MessageType.Info, price.ToString());
                 Log.Write(Log.MessageType.Info, weight.ToString());
 
-                RestResponse restResponse = await Request($"insertArticle.php?name={Uri.EscapeDataString(name ?? "")}&waregroup_id={waregroupID}&size={size}&price={price}&weight={weight}");
+                RestResponse restResponse = await Request(FormattableString.Invariant($"insertArticle.php?name={Uri.EscapeDataString(name ?? "")}&waregroup_id={waregroupID}&size={size}&price={price}&weight={weight}"));
                 return JsonConvert.DeserializeObject<int>(restResponse.Content);
             }
             catch (Exception ex)
@@ -129,9 +129,10 @@ namespace GardaNia.Connectors
                     Log.Write(Log.MessageType.Error, $"Missing 'config.xml' in '{appDirectoryPath}'.");
                     MessageBox.Show($"Missing 'config.xml' in '{appDirectoryPath}'.", "GardaNia", MessageBoxButton.OK, MessageBoxImage.Error);
                     Application.Current.Shutdown(0);
+                    return null;
                 }
 
-                xmlDocument.Load(Path.Combine(appDirectoryPath, "Config.xml"));
+                xmlDocument.Load(Path.Combine(appDirectoryPath, "config.xml"));
                 XmlElement root = xmlDocument.DocumentElement;
 
                 if (root.SelectSingleNode("api/host/curl_ip") == null) { MessageBox.Show("API CURL IP was not found in 'config.xml'.", "GardaNia", MessageBoxButton.OK, MessageBoxImage.Error); Application.Current.Shutdown(0); }

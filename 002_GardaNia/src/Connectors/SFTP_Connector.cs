@@ -24,9 +24,10 @@ namespace GardaNia.Connectors
                     Log.Write(Log.MessageType.Error, $"Missing 'config.xml' in '{appDirectoryPath}'.");
                     MessageBox.Show($"Missing 'config.xml' in '{appDirectoryPath}'.", "GardaNia", MessageBoxButton.OK, MessageBoxImage.Error);
                     Application.Current.Shutdown(0);
+                    return null;
                 }
 
-                xmlDocument.Load(Path.Combine(appDirectoryPath, "Config.xml"));
+                xmlDocument.Load(Path.Combine(appDirectoryPath, "config.xml"));
                 XmlElement root = xmlDocument.DocumentElement;
 
                 if (root.SelectSingleNode("sftp/host/ip") == null) { MessageBox.Show("SFTP IP was not found in 'config.xml'.", "GardaNia", MessageBoxButton.OK, MessageBoxImage.Error); Application.Current.Shutdown(0); }
@@ -77,9 +78,10 @@ namespace GardaNia.Connectors
                     Log.Write(Log.MessageType.Error, $"Missing 'config.xml' in '{appDirectoryPath}'.");
                     MessageBox.Show($"Missing 'config.xml' in '{appDirectoryPath}'.", "GardaNia", MessageBoxButton.OK, MessageBoxImage.Error);
                     Application.Current.Shutdown(0);
+                    return;
                 }
 
-                xmlDocument.Load(Path.Combine(appDirectoryPath, "Config.xml"));
+                xmlDocument.Load(Path.Combine(appDirectoryPath, "config.xml"));
                 XmlElement root = xmlDocument.DocumentElement;
 
                 if (root.SelectSingleNode("sftp/host/ip") == null) { MessageBox.Show("SFTP IP was not found in 'config.xml'.", "GardaNia", MessageBoxButton.OK, MessageBoxImage.Error); Application.Current.Shutdown(0); }
@@ -106,12 +108,12 @@ namespace GardaNia.Connectors
 
                 using (var sftpClient = new SftpClient(connectionInfo))
                 using (var sourceStream = new MemoryStream())
-                using (var destinationStream = new FileStream(destination, FileMode.Create, FileAccess.Write))
                 {
                     sftpClient.Connect();
                     sftpClient.DownloadFile($"{root_dir}/{source}", sourceStream);
                     sourceStream.Seek(0, SeekOrigin.Begin);
-                    sourceStream.CopyTo(destinationStream);
+                    using (var destinationStream = new FileStream(destination, FileMode.Create, FileAccess.Write))
+                        sourceStream.CopyTo(destinationStream);
                 }
             }
             catch (Exception ex)
@@ -120,7 +122,10 @@ namespace GardaNia.Connectors
             }
         }
 
-        public void UploadFile(string source, string destination)
+        /// <summary>
+        /// True when the file was stored on the server; false when the upload failed.
+        /// </summary>
+        public bool UploadFile(string source, string destination)
         {
             try
             {
@@ -133,9 +138,10 @@ namespace GardaNia.Connectors
                     Log.Write(Log.MessageType.Error, $"Missing 'config.xml' in '{appDirectoryPath}'.");
                     MessageBox.Show($"Missing 'config.xml' in '{appDirectoryPath}'.", "GardaNia", MessageBoxButton.OK, MessageBoxImage.Error);
                     Application.Current.Shutdown(0);
+                    return false;
                 }
 
-                xmlDocument.Load(Path.Combine(appDirectoryPath, "Config.xml"));
+                xmlDocument.Load(Path.Combine(appDirectoryPath, "config.xml"));
                 XmlElement root = xmlDocument.DocumentElement;
 
                 if (root.SelectSingleNode("sftp/host/ip") == null) { MessageBox.Show("SFTP IP was not found in 'config.xml'.", "GardaNia", MessageBoxButton.OK, MessageBoxImage.Error); Application.Current.Shutdown(0); }
@@ -162,7 +168,7 @@ namespace GardaNia.Connectors
 
                 using (var sftpClient = new SftpClient(connectionInfo))
                 using (var sourceStream = new MemoryStream())
-                using (var destinationStream = new FileStream(source, FileMode.Open, FileAccess.ReadWrite))
+                using (var destinationStream = new FileStream(source, FileMode.Open, FileAccess.Read))
                 {
                     sftpClient.Connect();
                     destinationStream.CopyTo(sourceStream);
@@ -170,10 +176,12 @@ namespace GardaNia.Connectors
                     sftpClient.BufferSize = (uint)sourceStream.Length;
                     sftpClient.UploadFile(sourceStream, $"{root_dir}/{destination}");
                 }
+                return true;
             }
             catch (Exception ex)
             {
                 Log.Write(Log.MessageType.Error, ex.ToString());
+                return false;
             }
         }
 
@@ -185,7 +193,7 @@ namespace GardaNia.Connectors
                 string ip, port, root_dir, username, password;
                 XmlDocument xmlDocument = new XmlDocument();
                 string appDirectoryPath = AppDomain.CurrentDomain.BaseDirectory;
-                xmlDocument.Load(Path.Combine(appDirectoryPath, "Config.xml"));
+                xmlDocument.Load(Path.Combine(appDirectoryPath, "config.xml"));
                 XmlElement root = xmlDocument.DocumentElement;
                 ip = root.SelectSingleNode("sftp/host/ip").InnerText;
                 port = root.SelectSingleNode("sftp/host/port").InnerText;

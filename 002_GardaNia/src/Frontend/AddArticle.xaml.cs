@@ -3,6 +3,7 @@ using System.Windows;
 using GardaNia.Connectors;
 using GardaNia.Classes;
 using System.Windows.Controls;
+using System.Globalization;
 
 namespace GardaNia.Frontend
 {
@@ -35,7 +36,7 @@ namespace GardaNia.Frontend
                     return;
                 }
 
-                if (txb_PriceSmall.Text.Length == 0 && txb_priceBig.Text.Length == 0)
+                if (txb_PriceSmall.Text.Length == 0)
                 {
                     MainWindow.Dialog_Notification("Bitte gebe ein Gewicht an", "Zu wenige Zeichen sind vorhanden");
                     return;
@@ -54,20 +55,22 @@ namespace GardaNia.Frontend
                 }
 
                 Log.Write(Log.MessageType.Info, "Adding new article to database.");
-                int articleID = await api_connector.Insert_NewArticle(txb_articleName.Text, Cache.Waregroups[cmb_waregroups.SelectedIndex].Get_ID(), Convert.ToDouble(txb_articleSize.Text), Convert.ToDouble(txb_PriceSmall.Text), Convert.ToDouble(txb_priceBig.Text));
+                int articleID = await api_connector.Insert_NewArticle(txb_articleName.Text, Cache.Waregroups[cmb_waregroups.SelectedIndex].Get_ID(), Convert.ToDouble(txb_articleSize.Text), Convert.ToDouble(txb_priceBig.Text.Replace(",", "."), CultureInfo.InvariantCulture), Convert.ToDouble(txb_PriceSmall.Text));
 
                 if (txb_ImgPathBack.Text.Length > 0)
                 {
                     Log.Write(Log.MessageType.Info, "Image_1: Uploading...");
                     SFTP_Connector sftp_connector = new SFTP_Connector();
-                    sftp_connector.UploadFile(txb_ImgPathBack.Text, articleID + "_1.png");
+                    if (!sftp_connector.UploadFile(txb_ImgPathBack.Text, articleID + "_1.png"))
+                        MainWindow.Dialog_Notification("Das Bild der Rückseite konnte nicht hochgeladen werden", "Der Artikel wurde ohne dieses Bild angelegt");
                 }
 
                 if (txb_ImgPathFront.Text.Length > 0)
                 {
                     Log.Write(Log.MessageType.Info, "Image_2: Uploading...");
                     SFTP_Connector sftp_connector = new SFTP_Connector();
-                    sftp_connector.UploadFile(txb_ImgPathFront.Text, articleID + "_2.png");
+                    if (!sftp_connector.UploadFile(txb_ImgPathFront.Text, articleID + "_2.png"))
+                        MainWindow.Dialog_Notification("Das Bild der Vorderseite konnte nicht hochgeladen werden", "Der Artikel wurde ohne dieses Bild angelegt");
                 }
 
                 this.Close();
@@ -75,6 +78,7 @@ namespace GardaNia.Frontend
             catch (Exception ex)
             {
                 Log.Write(Log.MessageType.Error, ex.ToString());
+                MainWindow.Dialog_Notification("Der Artikel konnte nicht angelegt werden", ex.Message);
             }
         }
 

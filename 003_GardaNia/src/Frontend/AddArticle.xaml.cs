@@ -277,11 +277,10 @@ namespace GardaNia.Frontend
 
                         // Vorderseite
                         string[] parts_front = img_front.Tag.ToString().Split(".");
-                        connector.UploadFile(CacheDir + "out_front.jpg", imageBasePath + _article.Get_ID().ToString() + "_1." + parts_front[(parts_front.Length - 1)]);
+                        successImageFront = connector.UploadFile(CacheDir + "out_front.jpg", imageBasePath + _article.Get_ID().ToString() + "_1." + parts_front[(parts_front.Length - 1)]);
 
                         // Cache löschen
                         System.IO.File.Delete(CacheDir + "out_front.jpg");
-                        successImageFront = true;
                     }
                     else
                     {
@@ -308,11 +307,10 @@ namespace GardaNia.Frontend
 
                         // Rückseite
                         string[] parts_back = img_back.Tag.ToString().Split(".");
-                        connector.UploadFile(CacheDir + "out_back.jpg", imageBasePath + _article.Get_ID().ToString() + "_2." + parts_back[(parts_back.Length - 1)]);
+                        successImageBack = connector.UploadFile(CacheDir + "out_back.jpg", imageBasePath + _article.Get_ID().ToString() + "_2." + parts_back[(parts_back.Length - 1)]);
 
                         // Cache löschen
                         System.IO.File.Delete(CacheDir + "out_back.jpg");
-                        successImageBack = true;
                     }
                     else
                     {
