@@ -49,8 +49,7 @@ namespace GardaNia
                     Foreground = System.Windows.Media.Brushes.Red,
                     VerticalAlignment = VerticalAlignment.Center
                 });
-                // Returning here leaves Cache unset, so AddArticle would hit null lists until a
-                // later load fills them.
+                // Returning here leaves Cache empty until a later load fills it.
                 return;
             }
             

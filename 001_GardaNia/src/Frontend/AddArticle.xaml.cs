@@ -74,11 +74,6 @@ namespace GardaNia.Frontend
             string newShopInternalFileName = newID + "-" + selectedWaregroup.Get_ID() + "-" + Convert.ToInt32(size) + shopInternalFileExtension;
             sftp_Connector.UploadFile(imagePath, "/images/" + newShopInternalFileName);
 
-            // Clearing first also empties the main window's lists, since Cache holds the same
-            // instances.
-            Cache.Waregroups.Clear();
-            Cache.Articles.Clear();
-
             Cache.Waregroups = await api_Connector.GetWaregroups();
             Cache.Articles = await api_Connector.Get_Articles();
 

@@ -4,14 +4,14 @@ using System.Windows;
 namespace GardaNia.Classes
 {
     /// <summary>
-    /// Process-wide static lists shared by all windows; unset until the main window loads
+    /// Process-wide static lists shared by all windows; empty until the main window loads
     /// successfully.
     /// </summary>
     internal class Cache
     {
         public readonly static string CacheDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Cache");
-        public static List<Waregroup> Waregroups { get; set; }
-        public static List<Article> Articles { get; set; }
+        public static List<Waregroup> Waregroups { get; set; } = new();
+        public static List<Article> Articles { get; set; } = new();
         public static List<string> ArticleImages { get; set; } = new();
         public static string ArticleImages_BaseURL => _articleImages_BaseURL;
 
