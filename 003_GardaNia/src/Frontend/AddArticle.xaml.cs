@@ -164,7 +164,7 @@ namespace GardaNia.Frontend
 
             if (_openMode == DialogOpeningMode.add)
             {
-                if (tbx_name.Text != "" && tbx_price.Text != "" && tbx_size.Text != "" && tbx_weight.Text != "" && cbx_waregroup.SelectedIndex != -1)
+                if (tbx_name.Text != "" && double.TryParse(tbx_price.Text, out double price) && double.TryParse(tbx_size.Text, out double size) && double.TryParse(tbx_weight.Text, out double weight) && cbx_waregroup.SelectedIndex != -1 && img_front.Tag != null && img_back.Tag != null)
                 {
                     // Warengruppen ID ermitteln
                     int wgID = 0;
@@ -180,10 +180,10 @@ namespace GardaNia.Frontend
 
                     // The ID returned for the new article becomes the prefix of both photo names
                     // on the server.
-                    int insertedID = await api.Insert_NewArticle(tbx_name.Text, wgID, Convert.ToDouble(tbx_size.Text), Convert.ToDouble(tbx_price.Text), Convert.ToDouble(tbx_weight.Text));
+                    int insertedID = await api.Insert_NewArticle(tbx_name.Text, wgID, size, price, weight);
 
-                    // Both Tags are read here with no null check, so add mode needs a front and a
-                    // back photo. The last dot segment is the extension, e.g. "mug.front.PNG"
+                    // Both Tags are checked above, so add mode needs a front and a back photo.
+                    // The last dot segment is the extension, e.g. "mug.front.PNG"
                     // gives "PNG", and with insertedID 42 the front is uploaded as "42_1.PNG".
                     string[] parts_front = img_front.Tag.ToString().Split(".");
                     string[] parts_back = img_back.Tag.ToString().Split(".");
@@ -234,7 +234,7 @@ namespace GardaNia.Frontend
             }
             else if (_openMode == DialogOpeningMode.edit)
             {
-                if (tbx_name.Text != "" && tbx_price.Text != "" && tbx_size.Text != "" && tbx_weight.Text != "" && cbx_waregroup.SelectedIndex != -1)
+                if (tbx_name.Text != "" && double.TryParse(tbx_price.Text, out double price) && double.TryParse(tbx_size.Text, out double size) && double.TryParse(tbx_weight.Text, out double weight) && cbx_waregroup.SelectedIndex != -1)
                 {
                     // Warengruppen ID ermitteln
                     int wgID = 0;
@@ -248,13 +248,13 @@ namespace GardaNia.Frontend
 
                     // The argument order here is size, weight, price, while Insert_NewArticle
                     // takes size, price, weight. Each call must follow its own signature.
-                    bool successArticle = api.Update_Article(_article.Get_ID(), tbx_name.Text, wgID, Convert.ToDouble(tbx_size.Text), Convert.ToDouble(tbx_weight.Text), Convert.ToDouble(tbx_price.Text));
+                    bool successArticle = api.Update_Article(_article.Get_ID(), tbx_name.Text, wgID, size, weight, price);
                     bool successImageFront = false;
                     bool successImageBack = false;
 
                     // The listing is taken once before any delete or upload, so files uploaded
                     // later in this click are not in it.
-                    List<SftpFile> files = connector.Get_ArticleImages();
+                    List<SftpFile> files = connector.Get_ArticleImages() ?? new();
                     string imageBasePath = "images/articles/";
                     
                     // Vorderseite
@@ -334,7 +334,7 @@ namespace GardaNia.Frontend
             }
             else if (_openMode == DialogOpeningMode.delete)
             {
-                List<SftpFile> files = connector.Get_ArticleImages();
+                List<SftpFile> files = connector.Get_ArticleImages() ?? new();
                 foreach (SftpFile file in files)
                 {
                     // The "<id>_" prefix covers both the front and back photos. The photos are
