@@ -36,13 +36,13 @@ namespace GardaNia.Frontend
                     return;
                 }
 
-                if (txb_PriceSmall.Text.Length == 0)
+                if (txb_articleWeight.Text.Length == 0)
                 {
                     MainWindow.Dialog_Notification("Bitte gebe ein Gewicht an", "Zu wenige Zeichen sind vorhanden");
                     return;
                 }
 
-                if (txb_priceBig.Text.Length == 0)
+                if (txb_articlePrice.Text.Length == 0)
                 {
                     MainWindow.Dialog_Notification("Bitte gebe einen Preis an", "Zu wenige Zeichen sind vorhanden");
                     return;
@@ -55,7 +55,7 @@ namespace GardaNia.Frontend
                 }
 
                 Log.Write(Log.MessageType.Info, "Adding new article to database.");
-                int articleID = await api_connector.Insert_NewArticle(txb_articleName.Text, Cache.Waregroups[cmb_waregroups.SelectedIndex].Get_ID(), Convert.ToDouble(txb_articleSize.Text), Convert.ToDouble(txb_priceBig.Text.Replace(",", "."), CultureInfo.InvariantCulture), Convert.ToDouble(txb_PriceSmall.Text));
+                int articleID = await api_connector.Insert_NewArticle(txb_articleName.Text, Cache.Waregroups[cmb_waregroups.SelectedIndex].Get_ID(), Convert.ToDouble(txb_articleSize.Text), Convert.ToDouble(txb_articlePrice.Text.Replace(",", "."), CultureInfo.InvariantCulture), Convert.ToDouble(txb_articleWeight.Text));
 
                 if (txb_ImgPathBack.Text.Length > 0)
                 {
@@ -93,15 +93,15 @@ namespace GardaNia.Frontend
                 txb_ImgPathBack.Text = OFD.FileName;
         }
 
-        private void txb_priceBig_TextChanged(object sender, TextChangedEventArgs e)
+        private void txb_articlePrice_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (txb_priceBig.Text.Length >= 2)
+            if (txb_articlePrice.Text.Length >= 2)
             {
-                int index = txb_priceBig.Text.IndexOf('.');
-                if (index >= 0 && txb_priceBig.Text.Length > index + 3)
+                int index = txb_articlePrice.Text.IndexOf('.');
+                if (index >= 0 && txb_articlePrice.Text.Length > index + 3)
                 {
-                    txb_priceBig.Text = txb_priceBig.Text.Substring(0, index + 3);
-                    txb_priceBig.CaretIndex = txb_priceBig.Text.Length;
+                    txb_articlePrice.Text = txb_articlePrice.Text.Substring(0, index + 3);
+                    txb_articlePrice.CaretIndex = txb_articlePrice.Text.Length;
                 }
             }
         }
