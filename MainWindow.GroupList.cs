@@ -19,7 +19,7 @@ namespace GardaNia
             MessageBox.Show(message, title);
         }
 
-        private async void Button_Click(object sender, RoutedEventArgs e)
+        private void Btn_DownloadImages(object sender, RoutedEventArgs e)
         {
             API_Connector api_Connector = new API_Connector();
             SFTP_Connector sftp_Connector = new SFTP_Connector();

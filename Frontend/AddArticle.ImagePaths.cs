@@ -18,7 +18,7 @@ namespace GardaNia.Frontend
             InitializeComponent();
         }
 
-        private async void Button_Click(object sender, RoutedEventArgs e)
+        private async void btn_AddArticle_Click(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -82,7 +82,7 @@ namespace GardaNia.Frontend
             }
         }
 
-        private void btn_OpenFileDialog_Click(object sender, RoutedEventArgs e)
+        private void btn_OpenFileDialogBack_Click(object sender, RoutedEventArgs e)
         {
             System.Windows.Forms.OpenFileDialog OFD = new System.Windows.Forms.OpenFileDialog();
             OFD.DefaultExt = ".png";
@@ -106,7 +106,7 @@ namespace GardaNia.Frontend
             }
         }
 
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void btn_OpenFileDialogFront_Click(object sender, RoutedEventArgs e)
         {
             System.Windows.Forms.OpenFileDialog OFD = new System.Windows.Forms.OpenFileDialog();
             OFD.DefaultExt = ".png";
