@@ -21,7 +21,6 @@ namespace GardaNia
 
         private void Btn_DownloadImages(object sender, RoutedEventArgs e)
         {
-            API_Connector api_Connector = new API_Connector();
             SFTP_Connector sftp_Connector = new SFTP_Connector();
 
             sftp_Connector.DownloadFile("1_1.png", "image_Back.png");

@@ -154,8 +154,7 @@ namespace GardaNia
             // every article because Contains("") is true.
             filteredArticles = articles.FindAll(article => article.Get_Name().ToLower().Contains(ArticleName.Text.ToLower()));
 
-            var result = filteredArticles.FindAll(article => article.WaregroupName.ToLower().Contains(WaregroupName.Text.ToLower()));
-            filteredArticles = result;
+            filteredArticles = filteredArticles.FindAll(article => article.WaregroupName.ToLower().Contains(WaregroupName.Text.ToLower()));
 
 
             AddArticlesToTree(filteredArticles);
@@ -217,9 +216,8 @@ namespace GardaNia
         private async void BtnEditWaregroup_Click(object sender, RoutedEventArgs e)
         {
             if(string.IsNullOrWhiteSpace(tbxEditWaregroup.Text)) { await this.ShowMessageAsync("Fehler", "Bitte geben Sie einen gültigen Namen für diese Warengruppe ein."); return;}
-            foreach (object waregroup in dgWaregroups.Items)
+            foreach (Waregroup existingWaregroup in dgWaregroups.Items)
             {
-                Waregroup existingWaregroup = (Waregroup) waregroup;
                 if (existingWaregroup.GetName().ToLower().Equals(tbxEditWaregroup.Text.Trim().ToLower())) { await this.ShowMessageAsync("Ungültiger Name", "Die neue Warengruppe existiert bereits mit diesem Name."); return;}
             }
 

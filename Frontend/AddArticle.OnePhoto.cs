@@ -40,9 +40,8 @@ namespace GardaNia.Frontend
             if(string.IsNullOrWhiteSpace(tbName.Text)){ await this.ShowMessageAsync("Fehler", "Geben Sie einen gültigen Namen ein."); return; }
             // Name uniqueness is exact and case-sensitive here, unlike the group checks in the
             // main window.
-            foreach (object article in Cache.Articles)
+            foreach (Article existingArticle in Cache.Articles)
             {
-                Article existingArticle = (Article)article;
                 if (existingArticle.Get_Name().Equals(tbName.Text.Trim())) { await this.ShowMessageAsync("Fehler", "Dieser Artikelname wird bereits verwendet."); return; }
             }
 
