@@ -70,20 +70,20 @@ namespace GardaNia.Connectors
 
 			dynamic data = JsonConvert.DeserializeObject(response.Content);
 
-			foreach(var waregroup in data.data)
+			foreach(var row in data.data)
 			{
 				Article article = new();
-				article.Set_ID((int)waregroup.idarticles);
-				article.Set_Name((string)waregroup.name);
+				article.Set_ID((int)row.idarticles);
+				article.Set_Name((string)row.name);
 				// The row names the group ID "waregroup", while the insert body sends it as
 				// "waregroupID".
-				article.Set_WaregroupID((int)waregroup.waregroup);
-				article.Set_Size((double)waregroup.size);
-				article.Set_Weight((double)waregroup.weight);
-				article.Set_Price((double)waregroup.price);
-				article.Set_Stock((int)waregroup.stock);
-				article.Set_Created((DateTime)waregroup.created);
-				article.Set_Changed((DateTime)waregroup.changed);
+				article.Set_WaregroupID((int)row.waregroup);
+				article.Set_Size((double)row.size);
+				article.Set_Weight((double)row.weight);
+				article.Set_Price((double)row.price);
+				article.Set_Stock((int)row.stock);
+				article.Set_Created((DateTime)row.created);
+				article.Set_Changed((DateTime)row.changed);
 				articles.Add(article);
 			}
 
