@@ -168,10 +168,10 @@ namespace GardaNia.Connectors
 
                 using (var sftpClient = new SftpClient(connectionInfo))
                 using (var sourceStream = new MemoryStream())
-                using (var destinationStream = new FileStream(source, FileMode.Open, FileAccess.Read))
+                using (var fileStream = new FileStream(source, FileMode.Open, FileAccess.Read))
                 {
                     sftpClient.Connect();
-                    destinationStream.CopyTo(sourceStream);
+                    fileStream.CopyTo(sourceStream);
                     sourceStream.Seek(0, SeekOrigin.Begin);
                     sftpClient.BufferSize = (uint)sourceStream.Length;
                     sftpClient.UploadFile(sourceStream, $"{root_dir}/{destination}");
