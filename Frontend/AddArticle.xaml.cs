@@ -202,12 +202,12 @@ namespace GardaNia.Frontend
                     connector.UploadFile(CacheDir + "out_back.jpg", "images/articles/" + insertedID.ToString() + "_2." + parts_back[(parts_back.Length - 1)]);
 
                     // Möchte der Benutzer einen weiteren Artikel erstellen?
-                    MetroDialogSettings sets = new MetroDialogSettings()
+                    MetroDialogSettings settings = new MetroDialogSettings()
                     {
                         AffirmativeButtonText = "Ja",
                         NegativeButtonText = "Nein"
                     };
-                    MessageDialogResult result = await DialogManager.ShowMessageAsync(this, "Artikel erstellt", "Willst du noch einen Artikel erstellen?", MessageDialogStyle.AffirmativeAndNegative, sets);
+                    MessageDialogResult result = await DialogManager.ShowMessageAsync(this, "Artikel erstellt", "Willst du noch einen Artikel erstellen?", MessageDialogStyle.AffirmativeAndNegative, settings);
 
                     // "Yes" clears the fields and photos so the next article can be entered. The
                     // group selection stays, and the dialog remains in add mode.
