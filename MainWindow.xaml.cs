@@ -131,7 +131,6 @@ namespace GardaNia
             filteredArticles.Clear();
             filteredArticles.AddRange(articles);
             AddArticlesToTree(filteredArticles);
-            return;
         }
 
         /// <summary>
